@@ -1,0 +1,26 @@
+using System.IO;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace FontProject.Helpers
+{
+    public class BackgroundHelper
+    {
+        public static List<string> GetBackgroundItems()
+        {
+            var backgrounds = new List<string>();
+            backgrounds.Add("_1.png");
+            string svgPath = string.Format(@"{0}\Web\Background\Small", Application.StartupPath);
+            var directory = new DirectoryInfo(svgPath);
+            var files = directory.GetFiles("*.*");
+
+            foreach (var file in files)
+            {
+                if (file.Name != "_1.png")
+                    backgrounds.Add(file.Name);
+            }
+
+            return backgrounds;
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using CefSharp;
+using FontProject.Entity;
+using IndiaFont.Helpers;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace FontProject.Helpers
+{
+    public class ExportHelper
+    {
+        public static void Export(IWebBrowser browser, List<FontEntity> fontEntities, bool isNewAfterSave = false)
+        {
+        }
+
+       
+        private static void RunPngDownloadTask(IWebBrowser browser, bool isNewAfterSave = false)
+        {
+            Task<JavascriptResponse> task = browser.EvaluateScriptAsync("rasterize3x()");
+            task.ContinueWith(t =>
+            {
+                if (!t.IsFaulted)
+                {
+                    JavascriptResponse response = t.Result;
+                    if (response.Success)
+                        DownloadPngFile(response.Result.ToString());
+                }
+            }, TaskScheduler.FromCurrentSynchronizationContext());
+        }
+
+        private static void RunSvgDownloadTask(IWebBrowser browser, List<FontEntity> fontEntities, bool isPdfSave = false, bool isNewAfterSave = false)
+        {
+            Task<JavascriptResponse> task = browser.EvaluateScriptAsync("rasterizeSVG()");
+            task.ContinueWith(t =>
+            {
+                if (!t.IsFaulted)
+                {
+                    JavascriptResponse response = t.Result;
+                    if (response.Success)
+                        DownloadSvgPdfFile(response.Result.ToString(), fontEntities, isPdfSave: isPdfSave);
+                }
+            }, TaskScheduler.FromCurrentSynchronizationContext());
+        }
+
+
+        public static void DownloadJpgFile(string result)
+        {
+            Thread thread = new Thread((ThreadStart)(() =>
+            {
+                SaveFileDialog sfd = new SaveFileDialog();
+
+                sfd.InitialDirectory = "C:\\";
+                sfd.Title = "Save Jpg File";
+                sfd.CheckPathExists = true;
+                sfd.DefaultExt = "jpg";
+                sfd.Filter = "Jpg Files (*.jpg)|*.jpg";
+                sfd.FilterIndex = 2;
+                sfd.RestoreDirectory = true;
+
+                if (sfd.ShowDialog() == DialogResult.OK)
+                {
+                    result = result.Replace("data:image/png;base64,", "");
+                    byte[] imageByte = Convert.FromBase64String(result);
+
+                    System.Drawing.Image image;
+                    using (MemoryStream ms = new MemoryStream(imageByte))
+                        image = System.Drawing.Image.FromStream(ms);
+
+                    using (System.Drawing.Bitmap bm = new System.Drawing.Bitmap(image.Width, image.Height))
+                    {
+                        bm.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+
+                        using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bm))
+                        {
+                            g.Clear(System.Drawing.Color.White);
+                            g.DrawImageUnscaled(image, 0, 0);
+                        }
+
+                        MemoryStream msPdf = new MemoryStream();
+                        bm.Save(msPdf, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        byte[] imageByteNew = msPdf.ToArray();
+
+                        using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                        {
+                            fs.Write(imageByteNew, 0, imageByteNew.Length);
+                            fs.Flush();
+                        }
+                    }
+                }
+            }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+        }
+
+        public static void DownloadPngFile(string result)
+        {
+            Thread thread = new Thread((ThreadStart)(() =>
+            {
+                SaveFileDialog sfd = new SaveFileDialog();
+
+                sfd.InitialDirectory = "C:\\";
+                sfd.Title = "Save Png File";
+                sfd.CheckPathExists = true;
+                sfd.DefaultExt = "jpg";
+                sfd.Filter = "Png Files (*.png)|*.png";
+                sfd.FilterIndex = 2;
+                sfd.RestoreDirectory = true;
+
+                if (sfd.ShowDialog() == DialogResult.OK)
+                {
+                    result = result.Replace("data:image/png;base64,", "");
+                    byte[] imageByte = Convert.FromBase64String(result);
+
+                    using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                    {
+                        fs.Write(imageByte, 0, imageByte.Length);
+                        fs.Flush();
+                    }
+                }
+            }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+        }
+
+        public static void DownloadSvgPdfFile(String result, List<FontEntity> fontEntities, bool isPdfSave = false)
+        {
+            Thread thread = new Thread((ThreadStart)(() =>
+            {
+                System.Windows.Forms.Application.UseWaitCursor = true;
+
+                SaveFileDialog sfd = new SaveFileDialog();
+                sfd.InitialDirectory = "C:\\";
+                sfd.CheckPathExists = true;
+                sfd.FilterIndex = 2;
+                sfd.RestoreDirectory = true;
+
+                result = ImageReplaceHelper.GetImageReplaced(result);
+
+                if (isPdfSave)
+                {
+                    sfd.Title = "Save Pdf File";
+                    sfd.DefaultExt = "pdf";
+                    sfd.Filter = "Pdf Files (*.pdf)|*.pdf";
+
+                    var stringPdfDocument = PdfHelper.GetPdfString(result);
+
+                    System.Windows.Forms.Application.UseWaitCursor = false;
+                    if (string.IsNullOrEmpty(stringPdfDocument))
+                        System.Windows.Forms.MessageBox.Show("Error while pdf exporting.");
+                    else
+                    {
+                        if (sfd.ShowDialog() == DialogResult.OK)
+                        {
+                            byte[] imageByte = Convert.FromBase64String(stringPdfDocument);
+                            using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                            {
+                                fs.Write(imageByte, 0, imageByte.Length);
+                                fs.Flush();
+                            }
+                        }
+                    }
+                }
+                else
+                {
+
+                    sfd.Title = "Save Svg File";
+                    sfd.DefaultExt = "svg";
+                    sfd.Filter = "Svg Files (*.svg)|*.svg";
+
+                    System.Windows.Forms.Application.UseWaitCursor = false;
+                    if (sfd.ShowDialog() == DialogResult.OK)
+                    {
+                        var outputStream = sfd.OpenFile();
+                        StreamWriter writer = new StreamWriter(outputStream);
+                        writer.Write(result);
+                        writer.Close();
+                        outputStream.Close();
+                    }
+
+                }
+
+
+
+            }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+        }
+    }
+}

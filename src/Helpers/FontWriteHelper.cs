@@ -1,0 +1,31 @@
+using System.IO;
+using System.Windows.Forms;
+
+namespace FontProject.Helpers
+{
+    public class FontWriteHelper
+    {
+        public static string _path = "C:\\xIndiaFont";
+        public static bool IsFolderExists()
+        {
+            return Directory.Exists(_path);
+        }
+
+        public static void DefaultWrite()
+        {
+            if (!IsFolderExists())
+            {
+                Directory.CreateDirectory(_path);
+            
+                    string svgPath = string.Format(@"{0}\Web\Assets", Application.StartupPath);
+                    var directory = new DirectoryInfo(svgPath);
+                    var files = directory.GetFiles("*.jd");
+                    foreach (var file in files)
+                    {
+                        var fileContent = File.ReadAllText(file.FullName);
+                        File.WriteAllText(_path + "\\" + file.Name, fileContent);
+                    }
+            }
+        }
+    }
+}

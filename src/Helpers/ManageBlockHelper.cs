@@ -1,0 +1,10 @@
+namespace FontProject.Helpers
+{
+    public class ManageBlockHelper
+    {
+        public static bool CheckIsBlock(Entity.UserEntity user)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using FontProject.Entity;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace FontProject
+{
+    public class SVGParser
+    {
+        public static string AppendFonts(List<FontEntity> fontEntities, string stringDocument)
+        {
+            StringBuilder sb = new StringBuilder();
+
+            sb.Append("<style>");
+            sb.Append("<![CDATA[");
+            foreach (FontEntity font in fontEntities)
+            {
+                int index = stringDocument.IndexOf(font.FontName);
+                if (index != -1)
+                {
+                    sb.Append("@font-face {");
+                    sb.Append(string.Format("font-family: \"{0}\";", font.FontName));
+                    sb.Append(string.Format("src:url(\"data:font/opentype;base64,{0}\");", font.DescryptedFont));
+                    sb.Append("}");
+                }
+            }
+            sb.Append("]]>");
+            sb.Append("</style>");
+
+            int pos = stringDocument.IndexOf("<defs>") + "<defs>".Length;
+            stringDocument = stringDocument.Insert(pos, sb.ToString());
+
+            return stringDocument;
+        }
+    }
+}
