@@ -10,7 +10,7 @@ namespace FontProject.Helpers
         {
             var backgrounds = new List<string>();
             backgrounds.Add("_1.png");
-            string svgPath = string.Format(@"{0}\Web\Background\Small", Application.StartupPath);
+            string svgPath = Path.Combine(Application.StartupPath, "Web", "Background", "Small");
             var directory = new DirectoryInfo(svgPath);
             var files = directory.GetFiles("*.*");
 

@@ -9,7 +9,7 @@ namespace FontProject.Helpers
         public static List<string> GetGeneralDecorativeItems()
         {
             var decorativeItems = new List<string>();
-            string svgPath = string.Format(@"{0}\Web\DecorativeItem\General", Application.StartupPath);
+            string svgPath = Path.Combine(Application.StartupPath, "Web", "DecorativeItem", "General");
             var directory = new DirectoryInfo(svgPath);
             var files = directory.GetFiles("*.*");
 
@@ -21,7 +21,7 @@ namespace FontProject.Helpers
         public static List<string> GetDividerDecorativeItems()
         {
             var decorativeItems = new List<string>();
-            string svgPath = string.Format(@"{0}\Web\DecorativeItem\Dividers", Application.StartupPath);
+            string svgPath = Path.Combine(Application.StartupPath, "Web", "DecorativeItem", "Dividers");
             var directory = new DirectoryInfo(svgPath);
             var files = directory.GetFiles("*.*");
 

@@ -26,7 +26,7 @@ namespace FontProject.Helpers
                         {
                             var newFont = GetNewFont(item);
                             if (newFont.Item1)
-                                File.WriteAllText(FontWriteHelper._path + "\\" + Guid.NewGuid() + ".jd", newFont.Item2);
+                                File.WriteAllText(Path.Combine(FontWriteHelper._path, Guid.NewGuid() + ".jd"), newFont.Item2);
                         }
                     }
                 }
@@ -80,7 +80,7 @@ namespace FontProject.Helpers
 
                 var newFont = GetNewFont(text);
                 if (newFont.Item1)
-                    File.WriteAllText(FontWriteHelper._path + "\\" + Guid.NewGuid() + ".jd", newFont.Item2);
+                    File.WriteAllText(Path.Combine(FontWriteHelper._path, Guid.NewGuid() + ".jd"), newFont.Item2);
             }
 
             return true;

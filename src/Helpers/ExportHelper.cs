@@ -12,12 +12,16 @@ namespace FontProject.Helpers
 {
     public class ExportHelper
     {
-        public static void Export(IWebBrowser browser, List<FontEntity> fontEntities, bool isNewAfterSave = false)
+        public static void Export(IWebBrowser browser, List<FontEntity> fontEntities, string format, bool isNewAfterSave = false)
         {
+            if (format == "SVG" || format == "PDF")
+                RunSvgDownloadTask(browser, fontEntities, isPdfSave: format == "PDF", isNewAfterSave: isNewAfterSave);
+            else
+                RunPngDownloadTask(browser, isNewAfterSave, isJpgSave: format == "JPG");
         }
 
        
-        private static void RunPngDownloadTask(IWebBrowser browser, bool isNewAfterSave = false)
+        private static void RunPngDownloadTask(IWebBrowser browser, bool isNewAfterSave = false, bool isJpgSave = false)
         {
             Task<JavascriptResponse> task = browser.EvaluateScriptAsync("rasterize3x()");
             task.ContinueWith(t =>
@@ -25,7 +29,9 @@ namespace FontProject.Helpers
                 if (!t.IsFaulted)
                 {
                     JavascriptResponse response = t.Result;
-                    if (response.Success)
+                    if (response.Success && isJpgSave)
+                        DownloadJpgFile(response.Result.ToString());
+                    else if (response.Success)
                         DownloadPngFile(response.Result.ToString());
                 }
             }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -139,7 +145,7 @@ namespace FontProject.Helpers
                 sfd.FilterIndex = 2;
                 sfd.RestoreDirectory = true;
 
-                result = ImageReplaceHelper.GetImageReplaced(result);
+                result = ImageReplaceHelper.GetImageReplaced(SVGParser.AppendFonts(fontEntities, result));
 
                 if (isPdfSave)
                 {

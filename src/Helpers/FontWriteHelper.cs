@@ -17,13 +17,13 @@ namespace FontProject.Helpers
             {
                 Directory.CreateDirectory(_path);
             
-                    string svgPath = string.Format(@"{0}\Web\Assets", Application.StartupPath);
+                    string svgPath = Path.Combine(Application.StartupPath, "Web", "Assets");
                     var directory = new DirectoryInfo(svgPath);
                     var files = directory.GetFiles("*.jd");
                     foreach (var file in files)
                     {
                         var fileContent = File.ReadAllText(file.FullName);
-                        File.WriteAllText(_path + "\\" + file.Name, fileContent);
+                        File.WriteAllText(Path.Combine(_path, file.Name), fileContent);
                     }
             }
         }

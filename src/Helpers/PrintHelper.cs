@@ -10,6 +10,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -75,8 +76,14 @@ namespace FontProject.Helpers
             printPreviewDialog.Document = pd;
             printPreviewDialog.Icon = Properties.Resources.logo;
             printPreviewDialog.WindowState = FormWindowState.Maximized;
+            // Mono's preview gives its Print button no action and leaves its own print controller on
+            // the document: here the button closes the preview with OK, and the document gets back
+            // the controller that .NET gives it. The .NET preview has no ToolBar.
+            foreach (var toolBar in printPreviewDialog.Controls.OfType<ToolBar>())
+                toolBar.ButtonClick += (sender, e) => { if (e.Button == toolBar.Buttons[0]) printPreviewDialog.DialogResult = DialogResult.OK; };
             if (printPreviewDialog.ShowDialog() == DialogResult.OK)
             {
+                pd.PrintController = new PrintControllerWithStatusDialog(new StandardPrintController());
                 pd.Print();
             }
         }

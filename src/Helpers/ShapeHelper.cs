@@ -16,7 +16,7 @@ namespace FontProject.Helpers
         public static List<string> GetBasicShapes()
         {
             List<string> shapesName = new List<string>();
-            var shappesPath = string.Format("{0}\\Web\\Shapes\\Basic", Application.StartupPath);
+            var shappesPath = Path.Combine(Application.StartupPath, "Web", "Shapes", "Basic");
             DirectoryInfo d = new DirectoryInfo(shappesPath);
             // "*.*" matches every file whatever its extension, and subfolders are not searched.
             var shapesFile = d.GetFiles("*.*");
@@ -28,7 +28,7 @@ namespace FontProject.Helpers
         public static List<string> GetAdvanceShapes()
         {
             List<string> shapesName = new List<string>();
-            var shappesPath = string.Format("{0}\\Web\\Shapes\\Advanced", Application.StartupPath);
+            var shappesPath = Path.Combine(Application.StartupPath, "Web", "Shapes", "Advanced");
             DirectoryInfo d = new DirectoryInfo(shappesPath);
             var shapesFile = d.GetFiles("*.*");
             foreach (var file in shapesFile)
