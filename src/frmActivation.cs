@@ -11,9 +11,9 @@ namespace FontProject
 {
     public class frmActivation : Form
     {
-        public TextBox[] keys;
-        public Button submit = new Button();
-        public Label status = new Label();
+        private readonly TextBox[] keys;
+        private readonly Button submit = new Button();
+        private readonly Label status = new Label();
 
         public frmActivation()
         {

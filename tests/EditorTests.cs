@@ -1,8 +1,11 @@
 using FontProject.Helpers;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -211,26 +214,28 @@ namespace FontProject.Tests
             Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(folder, "design.Pdf")));
         }
 
-        [Fact]
-        public void ActivateThroughTheWindowRefusesAnyKey()
+        static int PrintedJobs()
         {
-            Folders.WebService();
-            Folders.WriteUser(isActivated: false);
-            string status = null;
+            var lpstat = Process.Start(new ProcessStartInfo("lpstat", "-W completed -o") { UseShellExecute = false, RedirectStandardOutput = true });
+            return lpstat.StandardOutput.ReadToEnd().Split('\n').Length;
+        }
 
-            editor.Click("Help/Activate...", wait: false);
-            Editor.OnWindow("Activate", window =>
+        [Fact]
+        public void PrintPreviewsThenPrintsOnTheDefaultPrinter()
+        {
+            var printed = PrintedJobs();
+            editor.Click("Text/Add Text");
+
+            editor.Click("File/Print...", wait: false);
+            Editor.OnWindow("", preview =>
             {
-                var activation = (frmActivation)window;
-                foreach (var key in activation.keys)
-                    key.Text = "ABCD";
-                activation.submit.PerformClick();
-                status = activation.status.Text;
-                activation.Close();
+                var toolBar = preview.Controls.OfType<ToolBar>().First();
+                typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(toolBar, new object[] { new ToolBarButtonClickEventArgs(toolBar.Buttons[0]) });
             });
 
-            Assert.Equal("The product is not activated.", status);
-            Assert.False(ManageUserDetailHelper.GetUserDetails().IsActivated);
+            for (int i = 0; i < 300 && PrintedJobs() == printed; i++)
+                Thread.Sleep(100);
+            Assert.Equal(printed + 1, PrintedJobs());
         }
     }
 }

@@ -110,6 +110,15 @@ namespace FontProject.Tests
         }
 
         [Fact]
+        public void ActivateRefusesAnyKey()
+        {
+            Folders.WriteUser(isActivated: false);
+
+            Assert.False(ActivationHelper.Activate("ABCD", "EFGH", "IJKL", "MNOP"));
+            Assert.False(ManageUserDetailHelper.GetUserDetails().IsActivated);
+        }
+
+        [Fact]
         public void DownloadFontDoesNothingUntilActivated()
         {
             Folders.WriteUser(isActivated: false);

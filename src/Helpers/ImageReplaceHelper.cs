@@ -18,14 +18,15 @@ namespace IndiaFont.Helpers
                 try
                 {
                     var path = source.StartsWith("file:") ? new Uri(source).LocalPath : source;
+                    if (source.StartsWith("data:") || !File.Exists(path))
+                        return m.Value;
                     var type = Path.GetExtension(path).ToLowerInvariant().Replace(".svg", ".svg+xml").Substring(1);
-                    if (!source.StartsWith("data:") && File.Exists(path))
-                        return string.Format("{0}data:image/{1};base64,{2}\"", m.Groups[1].Value, type, Convert.ToBase64String(File.ReadAllBytes(path)));
+                    return string.Format("{0}data:image/{1};base64,{2}\"", m.Groups[1].Value, type, Convert.ToBase64String(File.ReadAllBytes(path)));
                 }
                 catch (Exception)
                 {
+                    return m.Value;
                 }
-                return m.Value;
             });
         }
     }
