@@ -61,6 +61,7 @@ namespace CefSharp.WinForms
         private Task sending = Task.FromResult(true);
         private Task<JavascriptResponse> scripts = Task.FromResult<JavascriptResponse>(null);
         private int lastId;
+        private volatile bool navigating;
 
         public JavascriptObjectRepository JavascriptObjectRepository { get; } = new JavascriptObjectRepository();
 
@@ -92,12 +93,13 @@ namespace CefSharp.WinForms
             var targets = JArray.Parse(new WebClient().DownloadString("http://127.0.0.1:" + port + "/json/list"));
             var page = targets.First(t => (string)t["type"] == "page");
             await socket.ConnectAsync(new Uri((string)page["webSocketDebuggerUrl"]), CancellationToken.None);
-            var receiving = Task.Run(Receive);
+            _ = Task.Run(Receive);
 
             await Send("Runtime.enable");
             await Send("Page.enable");
             await Send("Runtime.addBinding", new { name = "cefSharpBinding" });
             await Send("Page.addScriptToEvaluateOnNewDocument", new { source = BindingScript });
+            navigating = true;
             await Send("Page.navigate", new { url = address });
             await loaded.Task;
         }
@@ -137,12 +139,12 @@ namespace CefSharp.WinForms
                 TaskCompletionSource<JObject> reply;
                 if (json["id"] != null && replies.TryRemove((int)json["id"], out reply))
                     reply.SetResult(json);
-                else if ((string)json["method"] == "Page.loadEventFired")
+                else if ((string)json["method"] == "Page.loadEventFired" && navigating)
                     loaded.TrySetResult(true);
                 else if ((string)json["method"] == "Runtime.bindingCalled")
                 {
                     var call = JObject.Parse((string)json["params"]["payload"]);
-                    var unused = Task.Run(() => CallBoundObject(call));
+                    _ = Task.Run(() => CallBoundObject(call));
                 }
             }
             foreach (var reply in replies.Values)
