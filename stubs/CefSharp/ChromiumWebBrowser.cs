@@ -213,7 +213,7 @@ namespace CefSharp.WinForms
                 Cef.Browsers.Remove(this);
             if (process != null && !process.HasExited)
             {
-                Send("Browser.close").Wait(2000);
+                Task.WaitAny(new Task[] { Send("Browser.close") }, 2000);
                 if (!process.WaitForExit(5000))
                     process.Kill();
             }
