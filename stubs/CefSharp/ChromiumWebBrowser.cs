@@ -1,15 +1,16 @@
 /*
  * Stands in for CefSharp.WinForms' ChromiumWebBrowser, whose Chromium build is Windows-only. It
- * starts Debian's chromium (headless when there is no DISPLAY, else a window of its own beside the
- * main window) and drives the page through the DevTools protocol over a WebSocket:
- * Runtime.evaluate runs the scripts, one after another in the order they were asked for, and
- * Runtime.addBinding carries the page's calls to the registered objects.
+ * starts Debian's chromium (headless when there is no DISPLAY, else a window of its own over the
+ * control's place in the main window) and drives the page through the DevTools protocol over a
+ * WebSocket: Runtime.evaluate runs the scripts, one after another in the order they were asked
+ * for, and Runtime.addBinding carries the page's calls to the registered objects.
  */
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -55,6 +56,7 @@ namespace CefSharp.WinForms
         private readonly ClientWebSocket socket = new ClientWebSocket();
         private readonly ConcurrentDictionary<int, TaskCompletionSource<JObject>> replies = new ConcurrentDictionary<int, TaskCompletionSource<JObject>>();
         private readonly TaskCompletionSource<bool> loaded = new TaskCompletionSource<bool>();
+        private readonly TaskCompletionSource<Rectangle> shown = new TaskCompletionSource<Rectangle>();
         private readonly object sendLock = new object();
         private Process process;
         private readonly Task started;
@@ -75,7 +77,13 @@ namespace CefSharp.WinForms
         private async Task Start(string address)
         {
             var switches = Cef.Settings.CefCommandLineArgs.Select(a => string.Format(" --{0}={1}", a.Key, a.Value));
-            var window = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")) ? "--headless about:blank" : "--app=data:,";
+            var window = "--headless about:blank";
+            if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+            {
+                // The window lies over the control's place in the main window.
+                var bounds = await shown.Task;
+                window = string.Format("--app=data:, --window-position={0},{1} --window-size={2},{3}", bounds.X, bounds.Y, bounds.Width, bounds.Height);
+            }
             var startInfo = new ProcessStartInfo("chromium", string.Format(
                 "--remote-debugging-port=0 --user-data-dir=\"{0}\" --no-sandbox --disable-gpu --disable-background-networking --disable-component-update --disable-sync --no-first-run{1} {2}",
                 profile, string.Concat(switches), window));
@@ -102,6 +110,12 @@ namespace CefSharp.WinForms
             navigating = true;
             await Send("Page.navigate", new { url = address });
             await loaded.Task;
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            shown.TrySetResult(RectangleToScreen(ClientRectangle));
         }
 
         private Task<JObject> Send(string method, object parameters = null)
