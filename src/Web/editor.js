@@ -57,8 +57,8 @@ function addIText() {
 
 // A style goes to the selected letters of the selected text, or else to the whole text.
 function getStyle(name) {
-  var t = text();
-  return t.selectionEnd > t.selectionStart && t.getSelectionStyles()[0][name] !== undefined ? t.getSelectionStyles()[0][name] : t[name];
+  var t = text(), letter = t.selectionEnd > t.selectionStart ? t.getSelectionStyles()[0][name] : undefined;
+  return letter !== undefined ? letter : t[name];
 }
 
 function setStyle(name, value) {
