@@ -28,7 +28,9 @@ namespace FontProject
             sb.Append("]]>");
             sb.Append("</style>");
 
-            int pos = stringDocument.IndexOf("<defs>") + "<defs>".Length;
+            // With no <defs>, the style goes first in the <svg> element.
+            int pos = stringDocument.IndexOf("<defs>");
+            pos = pos == -1 ? stringDocument.IndexOf('>', stringDocument.IndexOf("<svg")) + 1 : pos + "<defs>".Length;
             stringDocument = stringDocument.Insert(pos, sb.ToString());
 
             return stringDocument;

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace FontProject.Tests
@@ -50,6 +51,7 @@ namespace FontProject.Tests
 
             Assert.Contains("<defs><style><![CDATA[@font-face {font-family: \"Used\";src:url(\"data:font/opentype;base64,VVNFRA==\");}]]></style>", svg);
             Assert.DoesNotContain("VU5VU0VE", svg);
+            Assert.StartsWith("<svg a=\"b\"><style><![CDATA[@font-face", SVGParser.AppendFonts(fonts, "<svg a=\"b\"><text>Used</text></svg>"));
         }
 
         [Fact]
@@ -73,6 +75,10 @@ namespace FontProject.Tests
 
             Assert.Equal(System.Windows.Forms.DialogResult.OK, saved.DialogResult);
             Assert.Equal(content, OpenHelper.ReadOpenFile(path));
+
+            var unsaved = Task.Run(() => SaveHelper.SaveFontFile(content, Path.Combine(Folders.Root, "gone", "a.if")));
+            Editor.OnWindow("", box => box.Close());
+            Assert.Equal(System.Windows.Forms.DialogResult.None, unsaved.Result.DialogResult);
         }
 
         [Fact]

@@ -26,6 +26,8 @@ namespace FontProject.Helpers
             Task<JavascriptResponse> task = browser.EvaluateScriptAsync("rasterize3x()");
             task.ContinueWith(t =>
             {
+                if (t.IsFaulted || !t.Result.Success)
+                    System.Windows.Forms.MessageBox.Show("Error while exporting.");
                 if (!t.IsFaulted)
                 {
                     JavascriptResponse response = t.Result;
@@ -42,6 +44,8 @@ namespace FontProject.Helpers
             Task<JavascriptResponse> task = browser.EvaluateScriptAsync("rasterizeSVG()");
             task.ContinueWith(t =>
             {
+                if (t.IsFaulted || !t.Result.Success)
+                    System.Windows.Forms.MessageBox.Show("Error while exporting.");
                 if (!t.IsFaulted)
                 {
                     JavascriptResponse response = t.Result;
@@ -56,45 +60,50 @@ namespace FontProject.Helpers
         {
             Thread thread = new Thread((ThreadStart)(() =>
             {
-                SaveFileDialog sfd = new SaveFileDialog();
-
-                sfd.InitialDirectory = "C:\\";
-                sfd.Title = "Save Jpg File";
-                sfd.CheckPathExists = true;
-                sfd.DefaultExt = "jpg";
-                sfd.Filter = "Jpg Files (*.jpg)|*.jpg";
-                sfd.FilterIndex = 2;
-                sfd.RestoreDirectory = true;
-
-                if (sfd.ShowDialog() == DialogResult.OK)
+                try
                 {
-                    result = result.Replace("data:image/png;base64,", "");
-                    byte[] imageByte = Convert.FromBase64String(result);
+                    SaveFileDialog sfd = new SaveFileDialog();
 
-                    System.Drawing.Image image;
-                    using (MemoryStream ms = new MemoryStream(imageByte))
-                        image = System.Drawing.Image.FromStream(ms);
+                    sfd.InitialDirectory = "C:\\";
+                    sfd.Title = "Save Jpg File";
+                    sfd.CheckPathExists = true;
+                    sfd.DefaultExt = "jpg";
+                    sfd.Filter = "Jpg Files (*.jpg)|*.jpg";
+                    sfd.FilterIndex = 2;
+                    sfd.RestoreDirectory = true;
 
-                    using (System.Drawing.Bitmap bm = new System.Drawing.Bitmap(image.Width, image.Height))
+                    if (sfd.ShowDialog() == DialogResult.OK)
                     {
-                        bm.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                        result = result.Replace("data:image/png;base64,", "");
+                        byte[] imageByte = Convert.FromBase64String(result);
 
-                        using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bm))
+                        using (MemoryStream ms = new MemoryStream(imageByte))
+                        using (System.Drawing.Image image = System.Drawing.Image.FromStream(ms))
+                        using (System.Drawing.Bitmap bm = new System.Drawing.Bitmap(image.Width, image.Height))
                         {
-                            g.Clear(System.Drawing.Color.White);
-                            g.DrawImageUnscaled(image, 0, 0);
-                        }
+                            bm.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 
-                        MemoryStream msPdf = new MemoryStream();
-                        bm.Save(msPdf, System.Drawing.Imaging.ImageFormat.Jpeg);
-                        byte[] imageByteNew = msPdf.ToArray();
+                            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bm))
+                            {
+                                g.Clear(System.Drawing.Color.White);
+                                g.DrawImageUnscaled(image, 0, 0);
+                            }
 
-                        using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
-                        {
-                            fs.Write(imageByteNew, 0, imageByteNew.Length);
-                            fs.Flush();
+                            MemoryStream msPdf = new MemoryStream();
+                            bm.Save(msPdf, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            byte[] imageByteNew = msPdf.ToArray();
+
+                            using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                            {
+                                fs.Write(imageByteNew, 0, imageByteNew.Length);
+                                fs.Flush();
+                            }
                         }
                     }
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
             }));
             thread.SetApartmentState(ApartmentState.STA);
@@ -106,26 +115,33 @@ namespace FontProject.Helpers
         {
             Thread thread = new Thread((ThreadStart)(() =>
             {
-                SaveFileDialog sfd = new SaveFileDialog();
-
-                sfd.InitialDirectory = "C:\\";
-                sfd.Title = "Save Png File";
-                sfd.CheckPathExists = true;
-                sfd.DefaultExt = "jpg";
-                sfd.Filter = "Png Files (*.png)|*.png";
-                sfd.FilterIndex = 2;
-                sfd.RestoreDirectory = true;
-
-                if (sfd.ShowDialog() == DialogResult.OK)
+                try
                 {
-                    result = result.Replace("data:image/png;base64,", "");
-                    byte[] imageByte = Convert.FromBase64String(result);
+                    SaveFileDialog sfd = new SaveFileDialog();
 
-                    using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                    sfd.InitialDirectory = "C:\\";
+                    sfd.Title = "Save Png File";
+                    sfd.CheckPathExists = true;
+                    sfd.DefaultExt = "png";
+                    sfd.Filter = "Png Files (*.png)|*.png";
+                    sfd.FilterIndex = 2;
+                    sfd.RestoreDirectory = true;
+
+                    if (sfd.ShowDialog() == DialogResult.OK)
                     {
-                        fs.Write(imageByte, 0, imageByte.Length);
-                        fs.Flush();
+                        result = result.Replace("data:image/png;base64,", "");
+                        byte[] imageByte = Convert.FromBase64String(result);
+
+                        using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                        {
+                            fs.Write(imageByte, 0, imageByte.Length);
+                            fs.Flush();
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
             }));
             thread.SetApartmentState(ApartmentState.STA);
@@ -137,61 +153,65 @@ namespace FontProject.Helpers
         {
             Thread thread = new Thread((ThreadStart)(() =>
             {
-                System.Windows.Forms.Application.UseWaitCursor = true;
-
-                SaveFileDialog sfd = new SaveFileDialog();
-                sfd.InitialDirectory = "C:\\";
-                sfd.CheckPathExists = true;
-                sfd.FilterIndex = 2;
-                sfd.RestoreDirectory = true;
-
-                result = ImageReplaceHelper.GetImageReplaced(SVGParser.AppendFonts(fontEntities, result));
-
-                if (isPdfSave)
+                try
                 {
-                    sfd.Title = "Save Pdf File";
-                    sfd.DefaultExt = "pdf";
-                    sfd.Filter = "Pdf Files (*.pdf)|*.pdf";
+                    System.Windows.Forms.Application.UseWaitCursor = true;
 
-                    var stringPdfDocument = PdfHelper.GetPdfString(result);
+                    SaveFileDialog sfd = new SaveFileDialog();
+                    sfd.InitialDirectory = "C:\\";
+                    sfd.CheckPathExists = true;
+                    sfd.FilterIndex = 2;
+                    sfd.RestoreDirectory = true;
 
-                    System.Windows.Forms.Application.UseWaitCursor = false;
-                    if (string.IsNullOrEmpty(stringPdfDocument))
-                        System.Windows.Forms.MessageBox.Show("Error while pdf exporting.");
-                    else
+                    result = ImageReplaceHelper.GetImageReplaced(SVGParser.AppendFonts(fontEntities, result));
+
+                    if (isPdfSave)
                     {
-                        if (sfd.ShowDialog() == DialogResult.OK)
+                        sfd.Title = "Save Pdf File";
+                        sfd.DefaultExt = "pdf";
+                        sfd.Filter = "Pdf Files (*.pdf)|*.pdf";
+
+                        var stringPdfDocument = PdfHelper.GetPdfString(result);
+
+                        System.Windows.Forms.Application.UseWaitCursor = false;
+                        if (string.IsNullOrEmpty(stringPdfDocument))
+                            System.Windows.Forms.MessageBox.Show("Error while pdf exporting.");
+                        else
                         {
-                            byte[] imageByte = Convert.FromBase64String(stringPdfDocument);
-                            using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                            if (sfd.ShowDialog() == DialogResult.OK)
                             {
-                                fs.Write(imageByte, 0, imageByte.Length);
-                                fs.Flush();
+                                byte[] imageByte = Convert.FromBase64String(stringPdfDocument);
+                                using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                                {
+                                    fs.Write(imageByte, 0, imageByte.Length);
+                                    fs.Flush();
+                                }
                             }
                         }
                     }
-                }
-                else
-                {
-
-                    sfd.Title = "Save Svg File";
-                    sfd.DefaultExt = "svg";
-                    sfd.Filter = "Svg Files (*.svg)|*.svg";
-
-                    System.Windows.Forms.Application.UseWaitCursor = false;
-                    if (sfd.ShowDialog() == DialogResult.OK)
+                    else
                     {
-                        var outputStream = sfd.OpenFile();
-                        StreamWriter writer = new StreamWriter(outputStream);
-                        writer.Write(result);
-                        writer.Close();
-                        outputStream.Close();
+
+                        sfd.Title = "Save Svg File";
+                        sfd.DefaultExt = "svg";
+                        sfd.Filter = "Svg Files (*.svg)|*.svg";
+
+                        System.Windows.Forms.Application.UseWaitCursor = false;
+                        if (sfd.ShowDialog() == DialogResult.OK)
+                        {
+                            var outputStream = sfd.OpenFile();
+                            StreamWriter writer = new StreamWriter(outputStream);
+                            writer.Write(result);
+                            writer.Close();
+                            outputStream.Close();
+                        }
+
                     }
-
                 }
-
-
-
+                catch (Exception ex)
+                {
+                    System.Windows.Forms.MessageBox.Show(ex.Message);
+                }
             }));
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();

@@ -27,10 +27,12 @@ namespace FontProject.Helpers
         private static void RunPngDownloadTask(IWebBrowser browser, bool isNewAfterSave = false)
         {
             var task = browser.EvaluateScriptAsync("rasterize()");
-            // A faulted task or an unsuccessful script result is dropped with no message, so
+            // A faulted task or an unsuccessful script result is told in a message box, and
             // nothing is shown or printed.
             task.ContinueWith(t =>
             {
+                if (t.IsFaulted || !t.Result.Success)
+                    System.Windows.Forms.MessageBox.Show("Error while printing.");
                 if (!t.IsFaulted)
                 {
                     var response = t.Result;
@@ -59,10 +61,8 @@ namespace FontProject.Helpers
             // FromBase64String unchanged and throws a FormatException.
             data = data.Replace("data:image/png;base64,", string.Empty);
             byte[] bitmapData = Convert.FromBase64String(data);
-            using (var ms = new System.IO.MemoryStream(bitmapData))
-            {
-                img = System.Drawing.Image.FromStream(ms);
-            }
+            // GDI+ reads the stream for as long as the image lives, so it stays open.
+            img = System.Drawing.Image.FromStream(new System.IO.MemoryStream(bitmapData));
 
             pd.PrintPage += delegate(object sender1, PrintPageEventArgs e1)
             {
@@ -86,6 +86,9 @@ namespace FontProject.Helpers
                 pd.PrintController = new PrintControllerWithStatusDialog(new StandardPrintController());
                 pd.Print();
             }
+            printPreviewDialog.Dispose();
+            pd.Dispose();
+            img.Dispose();
         }
     }
 }

@@ -4,11 +4,13 @@
  * synchronization context, to SaveLandaRaFile. That method writes to the known path, or asks for
  * a path through a save dialog on an STA thread when there is none. After a confirmed save it
  * either clears the canvas for a new document or tells the page the new path and marks it updated;
- * a cancelled dialog leaves the page untouched.
+ * a cancelled dialog, or a file that can't be written, leaves the page untouched. A failed script
+ * or a file that can't be written is told in a message box.
  */
 using CefSharp;
 using FontProject.Entity;
 using Newtonsoft.Json;
+using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -20,10 +22,11 @@ namespace FontProject.Helpers
     {
         public static void Save(IWebBrowser browser, bool isNewAfterSave = false)
         {
-            // A faulted task or an unsuccessful script result ends the save with no message.
             var task = browser.EvaluateScriptAsync("getDatalessJson()");
             task.ContinueWith(t =>
             {
+                if (t.IsFaulted || !t.Result.Success)
+                    System.Windows.Forms.MessageBox.Show("Error while saving.");
                 if (!t.IsFaulted)
                 {
                     var response = t.Result;
@@ -58,16 +61,23 @@ namespace FontProject.Helpers
             // ensures file holds its final value before it is returned.
             Thread t = new Thread(() =>
             {
-                // A known path is overwritten without a dialog and counts as a confirmed save.
-                if (!string.IsNullOrEmpty(path))
+                try
                 {
-                    File.WriteAllText(path, string.Empty);
-                    File.WriteAllText(path, result);
-                    file.Path = path;
-                    file.DialogResult = DialogResult.OK;
+                    // A known path is overwritten without a dialog and counts as a confirmed save.
+                    if (!string.IsNullOrEmpty(path))
+                    {
+                        File.WriteAllText(path, string.Empty);
+                        File.WriteAllText(path, result);
+                        file.Path = path;
+                        file.DialogResult = DialogResult.OK;
+                    }
+                    else
+                        file = SaveFileInvoker(result);
                 }
-                else
-                    file = SaveFileInvoker(result);
+                catch (Exception ex)
+                {
+                    System.Windows.Forms.MessageBox.Show(ex.Message);
+                }
             });
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
@@ -81,7 +91,7 @@ namespace FontProject.Helpers
             saveFileDialog.InitialDirectory = "C:\\";
             saveFileDialog.Title = "Save LandaRa File";
             saveFileDialog.CheckPathExists = true;
-            saveFileDialog.DefaultExt = "pdf";
+            saveFileDialog.DefaultExt = "if";
             saveFileDialog.Filter = "LandaRa Files (*.if)|*.if";
             saveFileDialog.FilterIndex = 2;
             saveFileDialog.RestoreDirectory = true;
