@@ -190,6 +190,13 @@ namespace FontProject.Tests
             editor.WaitFor("getCanvasObjects()", 2L);
             Assert.Equal(design, editor.Eval("JSON.stringify(canvas.toDatalessJSON())"));
             Assert.Equal(false, editor.Eval("getIsUpdated()"));
+
+            // A path that can't be written is told, and the program goes on.
+            editor.Eval("setOpenPathName('" + Path.Combine(Folders.Root, "gone", "design.if") + "')");
+            editor.Click("File/Save");
+            Editor.OnWindow("", box => box.Close());
+            editor.Form.Invoke(new MethodInvoker(() => { }));
+            Assert.Equal(false, editor.Eval("getIsUpdated()"));
         }
 
         [Fact]

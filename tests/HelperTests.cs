@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace FontProject.Tests
@@ -75,10 +74,6 @@ namespace FontProject.Tests
 
             Assert.Equal(System.Windows.Forms.DialogResult.OK, saved.DialogResult);
             Assert.Equal(content, OpenHelper.ReadOpenFile(path));
-
-            var unsaved = Task.Run(() => SaveHelper.SaveFontFile(content, Path.Combine(Folders.Root, "gone", "a.if")));
-            Editor.OnWindow("", box => box.Close());
-            Assert.Equal(System.Windows.Forms.DialogResult.None, unsaved.Result.DialogResult);
         }
 
         [Fact]
