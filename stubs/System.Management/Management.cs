@@ -32,7 +32,7 @@ namespace System.Management
 
     public class ManagementObject : ManagementBaseObject
     {
-        private readonly string path;
+        protected readonly string path;
 
         public ManagementObject() { }
 
@@ -51,16 +51,11 @@ namespace System.Management
 
     public class ManagementClass : ManagementObject
     {
-        private readonly string className;
-
-        public ManagementClass(string path) : base(path)
-        {
-            className = path;
-        }
+        public ManagementClass(string path) : base(path) { }
 
         public ManagementObjectCollection GetInstances()
         {
-            return new ManagementObjectCollection(Wmi.Query(className));
+            return new ManagementObjectCollection(Wmi.Query(path));
         }
     }
 
