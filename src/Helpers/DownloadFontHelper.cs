@@ -53,7 +53,7 @@ namespace FontProject.Helpers
                 }
             }
 
-            return new Tuple<bool, string>(false, string.Empty); ;
+            return new Tuple<bool, string>(false, string.Empty);
         }
 
 

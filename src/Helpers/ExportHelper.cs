@@ -58,7 +58,7 @@ namespace FontProject.Helpers
 
         public static void DownloadJpgFile(string result)
         {
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 try
                 {
@@ -105,7 +105,7 @@ namespace FontProject.Helpers
                 {
                     System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
-            }));
+            });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
@@ -113,7 +113,7 @@ namespace FontProject.Helpers
 
         public static void DownloadPngFile(string result)
         {
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 try
                 {
@@ -143,7 +143,7 @@ namespace FontProject.Helpers
                 {
                     System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
-            }));
+            });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
@@ -151,7 +151,7 @@ namespace FontProject.Helpers
 
         public static void DownloadSvgPdfFile(String result, List<FontEntity> fontEntities, bool isPdfSave = false)
         {
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 try
                 {
@@ -212,7 +212,7 @@ namespace FontProject.Helpers
                 {
                     System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
-            }));
+            });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();

@@ -11,8 +11,7 @@ namespace FontProject.Helpers
         {
             var fontEntities = new List<FontEntity>();
 
-            string svgPath = string.Format(@"{0}", FontWriteHelper._path);
-            var directory = new DirectoryInfo(svgPath);
+            var directory = new DirectoryInfo(FontWriteHelper._path);
             var files = directory.GetFiles("*.jd");
             for (int i = 0; i < files.Length; i++)
             {

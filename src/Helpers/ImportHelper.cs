@@ -11,7 +11,7 @@ namespace FontProject.Helpers
         {
             string fileFile = string.Empty;
 
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 OpenFileDialog ofd = new OpenFileDialog();
 
@@ -26,7 +26,7 @@ namespace FontProject.Helpers
                 DialogResult dr = ofd.ShowDialog();
                 if (dr == DialogResult.OK)
                     fileFile = ofd.FileName;
-            }));
+            });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
@@ -38,7 +38,7 @@ namespace FontProject.Helpers
         {
             string fileFile = string.Empty;
 
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 OpenFileDialog ofd = new OpenFileDialog();
 
@@ -53,7 +53,7 @@ namespace FontProject.Helpers
                 DialogResult dr = ofd.ShowDialog();
                 if (dr == DialogResult.OK)
                     fileFile = ofd.FileName;
-            }));
+            });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
