@@ -10,8 +10,8 @@ namespace FontProject.Helpers
         {
             var backgrounds = new List<string>();
             backgrounds.Add("_1.png");
-            string svgPath = Path.Combine(Application.StartupPath, "Web", "Background", "Small");
-            var directory = new DirectoryInfo(svgPath);
+            string backgroundPath = Path.Combine(Application.StartupPath, "Web", "Background", "Small");
+            var directory = new DirectoryInfo(backgroundPath);
             var files = directory.GetFiles("*.*");
 
             foreach (var file in files)

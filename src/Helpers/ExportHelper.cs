@@ -89,9 +89,9 @@ namespace FontProject.Helpers
                                 g.DrawImageUnscaled(image, 0, 0);
                             }
 
-                            MemoryStream msPdf = new MemoryStream();
-                            bm.Save(msPdf, System.Drawing.Imaging.ImageFormat.Jpeg);
-                            byte[] imageByteNew = msPdf.ToArray();
+                            MemoryStream msJpg = new MemoryStream();
+                            bm.Save(msJpg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            byte[] imageByteNew = msJpg.ToArray();
 
                             using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
                             {

@@ -17,8 +17,8 @@ namespace FontProject.Helpers
             {
                 Directory.CreateDirectory(_path);
             
-                    string svgPath = Path.Combine(Application.StartupPath, "Web", "Assets");
-                    var directory = new DirectoryInfo(svgPath);
+                    string assetsPath = Path.Combine(Application.StartupPath, "Web", "Assets");
+                    var directory = new DirectoryInfo(assetsPath);
                     var files = directory.GetFiles("*.jd");
                     foreach (var file in files)
                     {

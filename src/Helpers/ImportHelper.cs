@@ -9,7 +9,7 @@ namespace FontProject.Helpers
     {
         public static string ImportImage()
         {
-            string fileFile = string.Empty;
+            string fileName = string.Empty;
 
             Thread thread = new Thread(() =>
             {
@@ -25,18 +25,18 @@ namespace FontProject.Helpers
 
                 DialogResult dr = ofd.ShowDialog();
                 if (dr == DialogResult.OK)
-                    fileFile = ofd.FileName;
+                    fileName = ofd.FileName;
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
 
-            return fileFile;
+            return fileName;
         }
 
         public static string ImportSvg()
         {
-            string fileFile = string.Empty;
+            string fileName = string.Empty;
 
             Thread thread = new Thread(() =>
             {
@@ -52,13 +52,13 @@ namespace FontProject.Helpers
 
                 DialogResult dr = ofd.ShowDialog();
                 if (dr == DialogResult.OK)
-                    fileFile = ofd.FileName;
+                    fileName = ofd.FileName;
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
 
-            return fileFile;
+            return fileName;
         }
     }
 }

@@ -39,32 +39,32 @@ namespace FontProject.Helpers
 
         public static Entity.FileEntity ReadOpenFileText()
         {
-            FileEntity fileFile = new FileEntity();
+            FileEntity fileEntity = new FileEntity();
             // Windows Forms file dialogs need a single-threaded apartment thread. Join blocks the
-            // caller until the dialog closes, so fileFile is fully filled in before it is
+            // caller until the dialog closes, so fileEntity is fully filled in before it is
             // returned.
             Thread t = new Thread(() =>
             {
-                OpenFileDialog saveFileDialog = new OpenFileDialog();
-                saveFileDialog.InitialDirectory = "C:\\";
-                saveFileDialog.Title = "Open LandaRa File";
-                saveFileDialog.CheckPathExists = true;
-                saveFileDialog.DefaultExt = "pdf";
-                saveFileDialog.Filter = "LandaRa Files (*.if)|*.if";
-                saveFileDialog.FilterIndex = 2;
-                saveFileDialog.RestoreDirectory = true;
+                OpenFileDialog openFileDialog = new OpenFileDialog();
+                openFileDialog.InitialDirectory = "C:\\";
+                openFileDialog.Title = "Open LandaRa File";
+                openFileDialog.CheckPathExists = true;
+                openFileDialog.DefaultExt = "pdf";
+                openFileDialog.Filter = "LandaRa Files (*.if)|*.if";
+                openFileDialog.FilterIndex = 2;
+                openFileDialog.RestoreDirectory = true;
 
-                var result = saveFileDialog.ShowDialog();
+                var result = openFileDialog.ShowDialog();
                 if (result == DialogResult.OK)
                 {
-                    fileFile.Path = saveFileDialog.FileName;
-                    fileFile.FileContent = ReadOpenFile(saveFileDialog.FileName);
+                    fileEntity.Path = openFileDialog.FileName;
+                    fileEntity.FileContent = ReadOpenFile(openFileDialog.FileName);
                 }
             });
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
             t.Join();
-            return fileFile;
+            return fileEntity;
         }
     }
 }

@@ -64,11 +64,11 @@ namespace FontProject.Helpers
             // GDI+ reads the stream for as long as the image lives, so it stays open.
             img = System.Drawing.Image.FromStream(new System.IO.MemoryStream(bitmapData));
 
-            pd.PrintPage += delegate(object sender1, PrintPageEventArgs e1)
+            pd.PrintPage += delegate(object sender, PrintPageEventArgs e)
             {
                 // DrawImage stretches the image to fill the margin rectangle, so the printed
                 // aspect ratio follows the page margins rather than the canvas.
-                e1.Graphics.DrawImage(img, e1.MarginBounds);
+                e.Graphics.DrawImage(img, e.MarginBounds);
             };
 
             pd.DefaultPageSettings.Landscape = true;

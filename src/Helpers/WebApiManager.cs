@@ -40,10 +40,10 @@ namespace FontProject.Helpers
         {
             HttpClient client = SetHttpClient();
             var response = client.PostAsJsonAsync(fontUrl, t).Result;
-            WebFontResult contactResult = new WebFontResult();
+            WebFontResult webFontResult = new WebFontResult();
             if (response.IsSuccessStatusCode)
-                contactResult = JsonConvert.DeserializeObject<WebFontResult>(response.Content.ReadAsStringAsync().Result);
-            return contactResult;
+                webFontResult = JsonConvert.DeserializeObject<WebFontResult>(response.Content.ReadAsStringAsync().Result);
+            return webFontResult;
         }
 
         public static bool Validate<T>(T t)
